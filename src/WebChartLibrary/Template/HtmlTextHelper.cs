@@ -201,30 +201,19 @@ namespace WebChartLibrary.Template
         /// <returns>源文件不是可读的图片时返回false</returns>
         public static bool ScaleBitmap(string source, string dest, int maxWidth, int maxHeight, out double width, out double height)
         {
-            width = 0;
-            height = 0;
-            try
-            {
-                using (var image = Image.FromFile(source))
-                {
-                    FitSize(image.Size, maxWidth, maxHeight, out width, out height);
-                    using (var bitmap = new Bitmap(image, (int)width, (int)height))
-                    {
-                        bitmap.Save(dest, image.RawFormat);
-                    }
-                }
-                return true;
-            }
-            catch (Exception)
-            {
-                return false;
-            }
+            return FitImage(source, dest, maxWidth, maxHeight, out width, out height);
         }
 
         /// <summary>
         /// 图片按比例放入指定范围后的大小
         /// </summary>
         public static bool GetScaleWidthHeight(string path, int maxWidth, int maxHeight, out double width, out double height)
+        {
+            return FitImage(path, null, maxWidth, maxHeight, out width, out height);
+        }
+
+        /// <param name="dest">不为空时把缩小后的图片保存到这里</param>
+        private static bool FitImage(string path, string dest, int maxWidth, int maxHeight, out double width, out double height)
         {
             width = 0;
             height = 0;
@@ -233,6 +222,13 @@ namespace WebChartLibrary.Template
                 using (var image = Image.FromFile(path))
                 {
                     FitSize(image.Size, maxWidth, maxHeight, out width, out height);
+                    if (dest != null)
+                    {
+                        using (var bitmap = new Bitmap(image, (int)width, (int)height))
+                        {
+                            bitmap.Save(dest, image.RawFormat);
+                        }
+                    }
                 }
                 return true;
             }
