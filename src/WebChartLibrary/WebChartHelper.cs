@@ -393,6 +393,7 @@ namespace WebChartLibrary
         {
             string dateTime = HtmlTextHelper.GetDateTimeFormat(time);
             string timeString = HtmlTextHelper.GetContentForTime(timeuuid, dateTime);
+            timeString = timeString.Replace("\"", "\\\"").Replace("\r\n", "");
             string elementUUID = "newDiv";
             string exParEle = "exParEle";
             string js = "";
@@ -946,6 +947,7 @@ namespace WebChartLibrary
             ReviseElement(uuid + "_LoadState", loadstates, DrariBex.Core.Helpers.HrefType.NoHref);
 
             string url = HtmlTextHelper.GetFileTypeURL(filename, true,"");
+            url = new Uri(url).ToString();
             string tmpPicPath = HtmlTextHelper.GetContentForFileLoad(uuid, url, fileLenght, filename, false, FileState.Uploading, true, false);
             ReviseElement(uuid + "_panel", tmpPicPath,DrariBex.Core.Helpers.HrefType.NoHref);
         }

@@ -51,6 +51,9 @@ namespace WebChartLibrary.Tests
             HtmlTextHelper.ScaleBitmap(MakeImage("tall.png", 100, 520), scalePath, 160, 130, out w, out h);
             Assert.Equal(25, w);
             Assert.Equal(130, h);
+
+            Assert.Contains("src=\"file:///C:/Users/me/a_scale.png\"", HtmlTextHelper.GetContentForImage(@"C:\Users\me\a_scale.png", "160", "65", "i1"));
+            Assert.Contains("src=\"file:///", HtmlTextHelper.Msg_State_Loading);
         }
 
         [Fact]

@@ -32,7 +32,7 @@ namespace WebChartLibrary.Template
         //正在发送
         public static string Msg_State_Loading
         {
-            get { return string.Format("<img class=\"chat_loading\" src=\"{0}\" title=\"正在发送\"/>", loadingImage); }
+            get { return string.Format("<img class=\"chat_loading\" src=\"{0}\" title=\"正在发送\"/>", new Uri(loadingImage).ToString()); }
         }
 
         //已发出，无需显示
@@ -173,7 +173,7 @@ namespace WebChartLibrary.Template
         #region 图片
         public static string GetContentForImage(string path, string width, string height, string uuid)
         {
-            return GetImage(path, string.Format("width=\"{0}\" height=\"{1}\"", width, height), uuid);
+            return GetImage(new Uri(path).ToString(), string.Format("width=\"{0}\" height=\"{1}\"", width, height), uuid);
         }
 
         public static string GetContentForImageNoResize(string source, string uuid)
