@@ -70,7 +70,7 @@ namespace WebChartLibrary
             {
                 return;
             }
-            newElementHtml = newElementHtml.Replace("\"", "\\\"").Replace("\r\n", "");
+            newElementHtml = newElementHtml.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r\n", "").Replace("\r", "\\r").Replace("\n", "\\n");
             string elementUUID = "newDiv";
             string js = "";
             js +=
@@ -94,7 +94,7 @@ namespace WebChartLibrary
         //插入节点
         private void InsertElementBefore(string uid, string newElementHtml, DrariBex.Core.Helpers.HrefType hrefType)
         { 
-            newElementHtml = newElementHtml.Replace("\"", "\\\"").Replace("\r\n", "");
+            newElementHtml = newElementHtml.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r\n", "").Replace("\r", "\\r").Replace("\n", "\\n");
             string elementUUID = "newDiv";
             string js = "";
             js +=
@@ -124,7 +124,7 @@ namespace WebChartLibrary
         {
             if (newElementHtml != null)
             {
-                newElementHtml = newElementHtml.Replace("\"", "\\\"").Replace("\r\n", "");
+                newElementHtml = newElementHtml.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r\n", "").Replace("\r", "\\r").Replace("\n", "\\n");
             }
 
             string elementUUID = "newDiv";
@@ -155,7 +155,7 @@ namespace WebChartLibrary
         {
             if (newElementHtml != null)
             {
-                newElementHtml = newElementHtml.Replace("\"", "\\\"").Replace("\r\n", "");
+                newElementHtml = newElementHtml.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r\n", "").Replace("\r", "\\r").Replace("\n", "\\n");
             }
             string elementUUID = "newDiv";
 
@@ -215,7 +215,7 @@ namespace WebChartLibrary
         {
             if (newElementHtml != null)
             {
-                newElementHtml = newElementHtml.Replace("\"", "\\\"").Replace("\r\n", "");
+                newElementHtml = newElementHtml.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r\n", "").Replace("\r", "\\r").Replace("\n", "\\n");
             }
             string elementUUID = "editDiv";
             bool isNew = false;
@@ -656,7 +656,7 @@ namespace WebChartLibrary
             {
                 if (isCheckBeforeAfter)
                 {
-                    tmpHtml = HtmlTextHelper.GetBeforeAfterReceivedDiv(userName, header, content, uuid, HtmlTextHelper.Msg_State_Loaded, false, false);
+                    tmpHtml = HtmlTextHelper.GetBeforeAfterReceivedDiv(userName, header, content, uuid, HtmlTextHelper.Msg_State_Loaded, isgroup, false);
                 }
                 else
                 {
@@ -1177,11 +1177,11 @@ namespace WebChartLibrary
             string tmpHtml = "";
             if (isCheckBeforeAfter)
             {
-                tmpHtml = HtmlTextHelper.GetBeforeAfterReceivedDiv(userName, userHeader, content, uuid, loadstates, false, false);
+                tmpHtml = HtmlTextHelper.GetBeforeAfterReceivedDiv(userName, userHeader, content, uuid, loadstates, isGroup, false);
             }
             else
             {
-                tmpHtml = HtmlTextHelper.GetReceivedDiv(userName, userHeader, content, uuid, loadstates, false, false, "");
+                tmpHtml = HtmlTextHelper.GetReceivedDiv(userName, userHeader, content, uuid, loadstates, isGroup, false, "");
             }
             InsertOrReviseElement(uuid, tmpHtml, hrefType);
         }
@@ -1814,7 +1814,7 @@ namespace WebChartLibrary
             string fileURL = HtmlTextHelper.GetFileTypeURL(filename, !isDirectory);
             fileURL = new Uri(fileURL).ToString();
             //状态
-            string loadstates = GetLoadStateHtml(uuid, issend, istate, false);
+            string loadstates = GetLoadStateHtml(uuid, issend, istate, isGroup);
 
             string content = "";
             string tmpHtml = "";

@@ -110,7 +110,7 @@ namespace WebChartLibrary.Template
             }
             else
             {
-                builder.AppendFormat("document.body.insertAfter({0},messageElement);", insertVarName);
+                builder.AppendFormat("document.body.insertBefore({0},messageElement.nextSibling);", insertVarName);
             }
             builder.Append("}");
             return builder.ToString();
@@ -126,7 +126,7 @@ namespace WebChartLibrary.Template
             }
             else
             {
-                builder.AppendFormat("document.body.insertAfter({0},{1});", insertVarName, varName);
+                builder.AppendFormat("document.body.insertBefore({0},{1}.nextSibling);", insertVarName, varName);
             }
             builder.Append("} ");
             return builder.ToString();
