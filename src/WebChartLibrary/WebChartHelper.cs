@@ -478,8 +478,7 @@ namespace WebChartLibrary
                 js += "return (pageHeight - top) > (height + 50);";
                 js += "})();";
                 EvaluateScriptWithRetDelegate js1 = EvaluateScriptWithRetMethod;
-                object result = Application.Current.Dispatcher.Invoke(js1, js);
-                JSValue re = (JSValue)result;
+                JSValue re = (JSValue)Application.Current.Dispatcher.Invoke(js1, js);
                 try
                 {
                     if (re.IsBoolean)
@@ -822,7 +821,7 @@ namespace WebChartLibrary
             content = HtmlTextHelper.GetContentForImage(tmpPicPath, width, height, uuid);
 
             // 拼接之后的HTML
-            string tmpHtml = tmpHtml = HtmlTextHelper.GetReceivedDiv(userName,userHeader, content, uuid, "",isgroup,false,"");
+            string tmpHtml = HtmlTextHelper.GetReceivedDiv(userName,userHeader, content, uuid, "",isgroup,false,"");
             InsertOrReviseElement(uuid,tmpHtml,hrefType);
         }
 
@@ -835,11 +834,11 @@ namespace WebChartLibrary
                 string content = HtmlTextHelper.GetContentForSoundRecved(uuid, soundLenght, issend);
                 if (issend)
                 {
-                    tmpHtml = tmpHtml = HtmlTextHelper.GetSendedDiv(userHeader, content, uuid, "", false);
+                    tmpHtml = HtmlTextHelper.GetSendedDiv(userHeader, content, uuid, "", false);
                 }
                 else
                 {
-                    tmpHtml = tmpHtml = HtmlTextHelper.GetReceivedDiv(userName, userHeader, content, uuid, "",isGroup,false,"");
+                    tmpHtml = HtmlTextHelper.GetReceivedDiv(userName, userHeader, content, uuid, "",isGroup,false,"");
                 }
             }
             else
@@ -847,11 +846,11 @@ namespace WebChartLibrary
                 string content = HtmlTextHelper.GetContentForSound(issend);
                 if (issend)
                 {
-                    tmpHtml = tmpHtml = HtmlTextHelper.GetSendedDiv(userHeader, content, uuid, HtmlTextHelper.Msg_State_Loading, false);
+                    tmpHtml = HtmlTextHelper.GetSendedDiv(userHeader, content, uuid, HtmlTextHelper.Msg_State_Loading, false);
                 }
                 else
                 {
-                    tmpHtml = tmpHtml = HtmlTextHelper.GetReceivedDiv(userName, userHeader, content, uuid, HtmlTextHelper.Msg_State_Loading,isGroup,false,"");
+                    tmpHtml = HtmlTextHelper.GetReceivedDiv(userName, userHeader, content, uuid, HtmlTextHelper.Msg_State_Loading,isGroup,false,"");
                 }
             }
             InsertOrReviseElement(uuid,tmpHtml,hrefType);
@@ -1075,13 +1074,10 @@ namespace WebChartLibrary
 
             string fileURL = HtmlTextHelper.GetFileTypeURL(filename, !isDirectory);
             fileURL = new Uri(fileURL).ToString();
-            FileState tmpState = FileState.None;
             string content = "";
             string tmpHtml = "";
 
-            tmpState = fileUpDownloadState;
-
-            content = HtmlTextHelper.GetContentForFileLoad(uuid, fileURL, fileLenght, filename, isDirectory, tmpState, true, false);
+            content = HtmlTextHelper.GetContentForFileLoad(uuid, fileURL, fileLenght, filename, isDirectory, fileUpDownloadState, true, false);
             if (isCheckBeforeAfter)
             {
                 tmpHtml = HtmlTextHelper.GetBeforeAfterSendedDiv(header, content, uuid, loadstates, false);
@@ -1102,12 +1098,9 @@ namespace WebChartLibrary
             string fileURL = HtmlTextHelper.GetFileTypeURL(filename, !isDirectory);
             fileURL = new Uri(fileURL).ToString();
             string tmpHtml = "";
-            FileState tmpState = FileState.None;
             string content = "";
 
-            tmpState = fileUpDownloadState;
-
-            content = HtmlTextHelper.GetContentForFileLoad(uuid, fileURL, fileLenght, filename,isDirectory, tmpState, false,false);
+            content = HtmlTextHelper.GetContentForFileLoad(uuid, fileURL, fileLenght, filename,isDirectory, fileUpDownloadState, false,false);
             if (isCheckBeforeAfter)
             {
                 tmpHtml = HtmlTextHelper.GetBeforeAfterReceivedDiv(userName, userHeader, content, uuid, "", isgroup, false);
@@ -1380,7 +1373,7 @@ namespace WebChartLibrary
             fileURL = new Uri(fileURL).ToString();
             string content = HtmlTextHelper.GetContentForFileLoad(uuid, fileURL, fileLenght, filename, isDirect, FileState.None, false,true);
 
-            string tmpHtml = tmpHtml = HtmlTextHelper.GetReceivedDiv(userText,header, content, uuid, HtmlTextHelper.Msg_State_Loaded,isgroup,false,"");
+            string tmpHtml = HtmlTextHelper.GetReceivedDiv(userText,header, content, uuid, HtmlTextHelper.Msg_State_Loaded,isgroup,false,"");
             return "<div>" + tmpHtml.Replace(@"<a id=""ok""></a>", "").Replace("\r\n", "") + "</div>"; // 拼接之后的字符串
         }
         #endregion
