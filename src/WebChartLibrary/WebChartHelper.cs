@@ -87,8 +87,8 @@ namespace WebChartLibrary
             js += JSTextHelper.RemoveElement("ok");
             //滚动页面保证新插入节点在显示范围内
 
-            EvaluateScriptDelegate js1 = EvaluateScriptMethod;
-            Application.Current.Dispatcher.BeginInvoke(js1, js);
+            EvaluateScriptDelegate evaluateScript = EvaluateScriptMethod;
+            Application.Current.Dispatcher.BeginInvoke(evaluateScript, js);
         }
 
         //插入节点
@@ -110,8 +110,8 @@ namespace WebChartLibrary
             js += JSTextHelper.RemoveElement("ok");
             //滚动页面保证新插入节点在显示范围内
 
-            EvaluateScriptDelegate js1 = EvaluateScriptMethod;
-            Application.Current.Dispatcher.BeginInvoke(js1, js);
+            EvaluateScriptDelegate evaluateScript = EvaluateScriptMethod;
+            Application.Current.Dispatcher.BeginInvoke(evaluateScript, js);
            
         }
 
@@ -144,8 +144,8 @@ namespace WebChartLibrary
             }
             js += JSTextHelper.RemoveElement("ok");
             //滚动页面保证新插入节点在显示范围内
-            EvaluateScriptDelegate js1 = EvaluateScriptMethod;
-            Application.Current.Dispatcher.BeginInvoke(js1, js);
+            EvaluateScriptDelegate evaluateScript = EvaluateScriptMethod;
+            Application.Current.Dispatcher.BeginInvoke(evaluateScript, js);
         }
 
         /// <summary>
@@ -166,8 +166,8 @@ namespace WebChartLibrary
             js += JSTextHelper.InsertElementToFirstChild(elementUUID);
             js += JSTextHelper.RemoveElement("ok");
 
-            EvaluateScriptDelegate js1 = EvaluateScriptMethod;
-            Application.Current.Dispatcher.BeginInvoke(js1, js);
+            EvaluateScriptDelegate evaluateScript = EvaluateScriptMethod;
+            Application.Current.Dispatcher.BeginInvoke(evaluateScript, js);
         }
 
         /// <summary>
@@ -203,8 +203,8 @@ namespace WebChartLibrary
             js += "     i++;";
             js += " }";
             js += "}";
-            EvaluateScriptDelegate js1 = EvaluateScriptMethod;
-            Application.Current.Dispatcher.BeginInvoke(js1, js);
+            EvaluateScriptDelegate evaluateScript = EvaluateScriptMethod;
+            Application.Current.Dispatcher.BeginInvoke(evaluateScript, js);
 
         }
 
@@ -242,8 +242,8 @@ namespace WebChartLibrary
             }
             js += JSTextHelper.RemoveElement("ok");
 
-            EvaluateScriptDelegate js1 = EvaluateScriptMethod;
-            Application.Current.Dispatcher.BeginInvoke(js1, js);
+            EvaluateScriptDelegate evaluateScript = EvaluateScriptMethod;
+            Application.Current.Dispatcher.BeginInvoke(evaluateScript, js);
         }
 
         /// <summary>
@@ -252,8 +252,8 @@ namespace WebChartLibrary
         public void ClearSelect()
         {
             string js = JSTextHelper.clearSelect();
-            EvaluateScriptDelegate js1 = EvaluateScriptMethod;
-            Application.Current.Dispatcher.BeginInvoke(js1, js);
+            EvaluateScriptDelegate evaluateScript = EvaluateScriptMethod;
+            Application.Current.Dispatcher.BeginInvoke(evaluateScript, js);
         }
 
         /// <summary>
@@ -264,8 +264,8 @@ namespace WebChartLibrary
             string js = "";
 
             js += JSTextHelper.RefreshUserHeader(header, type);
-            EvaluateScriptDelegate js1 = EvaluateScriptMethod;
-            Application.Current.Dispatcher.BeginInvoke(js1, js);
+            EvaluateScriptDelegate evaluateScript = EvaluateScriptMethod;
+            Application.Current.Dispatcher.BeginInvoke(evaluateScript, js);
         }
 
         /// <summary>
@@ -275,8 +275,8 @@ namespace WebChartLibrary
         {
             string js = "";
             js += JSTextHelper.RefreshGroupFriendHeader(header,oldheader);
-            EvaluateScriptDelegate js1 = EvaluateScriptMethod;
-            Application.Current.Dispatcher.BeginInvoke(js1, js);
+            EvaluateScriptDelegate evaluateScript = EvaluateScriptMethod;
+            Application.Current.Dispatcher.BeginInvoke(evaluateScript, js);
         }
 
         /// <summary>
@@ -293,8 +293,8 @@ namespace WebChartLibrary
             }
             js += JSTextHelper.RemoveElement("ok");
 
-            EvaluateScriptDelegate js1 = EvaluateScriptMethod;
-            Application.Current.Dispatcher.BeginInvoke(js1, js);
+            EvaluateScriptDelegate evaluateScript = EvaluateScriptMethod;
+            Application.Current.Dispatcher.BeginInvoke(evaluateScript, js);
 
             SetHrefNull();
         }
@@ -304,8 +304,8 @@ namespace WebChartLibrary
             string js = "";
             js += JSTextHelper.setNewMessageEleNull();
             js += JSTextHelper.RemoveElement("newOk");
-            EvaluateScriptDelegate js1 = EvaluateScriptMethod;
-            Application.Current.Dispatcher.BeginInvoke(js1, js);
+            EvaluateScriptDelegate evaluateScript = EvaluateScriptMethod;
+            Application.Current.Dispatcher.BeginInvoke(evaluateScript, js);
         }
 
         /// <summary>
@@ -316,8 +316,8 @@ namespace WebChartLibrary
             string js = "";
 
             js += JSTextHelper.LocationElement("moreMessage");
-            EvaluateScriptDelegate js1 = EvaluateScriptMethod;
-            Application.Current.Dispatcher.BeginInvoke(js1, js);
+            EvaluateScriptDelegate evaluateScript = EvaluateScriptMethod;
+            Application.Current.Dispatcher.BeginInvoke(evaluateScript, js);
         }
 
         /// <summary>
@@ -328,8 +328,8 @@ namespace WebChartLibrary
             string js = "";
 
             js += JSTextHelper.ScrollView("0", "document.body.scrollHeight");
-            EvaluateScriptDelegate js1 = EvaluateScriptMethod;
-            Application.Current.Dispatcher.BeginInvoke(js1, js);
+            EvaluateScriptDelegate evaluateScript = EvaluateScriptMethod;
+            Application.Current.Dispatcher.BeginInvoke(evaluateScript, js);
         }
 
         /// <summary>
@@ -340,8 +340,8 @@ namespace WebChartLibrary
             string js = "";
 
             js += JSTextHelper.RemoveElement(uuid);
-            EvaluateScriptDelegate js1 = EvaluateScriptMethod;
-            Application.Current.Dispatcher.BeginInvoke(js1, js);
+            EvaluateScriptDelegate evaluateScript = EvaluateScriptMethod;
+            Application.Current.Dispatcher.BeginInvoke(evaluateScript, js);
         }
 
         /// <summary>
@@ -369,8 +369,8 @@ namespace WebChartLibrary
             js += "div.innerHTML=\"" + moreMessageString + "\";";
             js += "var firseElement = document.body.firstChild;";
             js += "if(firseElement){document.body.insertBefore(div,firseElement);}else{document.body.appendChild(div);}";
-            EvaluateScriptDelegate js1 = EvaluateScriptMethod;
-            Application.Current.Dispatcher.BeginInvoke(js1, js);
+            EvaluateScriptDelegate evaluateScript = EvaluateScriptMethod;
+            Application.Current.Dispatcher.BeginInvoke(evaluateScript, js);
         }
 
         /// <summary>
@@ -400,8 +400,8 @@ namespace WebChartLibrary
             js += JSTextHelper.CreateDiv(elementUUID, timeString);
             js += JSTextHelper.GetParentElement(messageuuid, exParEle);
             js += JSTextHelper.InsertToElementForVar(exParEle, elementUUID, true);
-            EvaluateScriptDelegate js1 = EvaluateScriptMethod;
-            Application.Current.Dispatcher.BeginInvoke(js1, js);
+            EvaluateScriptDelegate evaluateScript = EvaluateScriptMethod;
+            Application.Current.Dispatcher.BeginInvoke(evaluateScript, js);
         }
 
         /// <summary>
@@ -412,8 +412,8 @@ namespace WebChartLibrary
             string js = "";
 
             js += JSTextHelper.ClearHtmlContent();
-            EvaluateScriptDelegate js1 = EvaluateScriptMethod;
-            Application.Current.Dispatcher.BeginInvoke(js1, js);
+            EvaluateScriptDelegate evaluateScript = EvaluateScriptMethod;
+            Application.Current.Dispatcher.BeginInvoke(evaluateScript, js);
         }
 
         /// <summary>
@@ -421,8 +421,8 @@ namespace WebChartLibrary
         /// </summary>
         public void SaveScrollPosition()
         {
-            EvaluateScriptDelegate js1 = EvaluateScriptMethod;
-            Application.Current.Dispatcher.BeginInvoke(js1, "getScrollPos();");
+            EvaluateScriptDelegate evaluateScript = EvaluateScriptMethod;
+            Application.Current.Dispatcher.BeginInvoke(evaluateScript, "getScrollPos();");
         }
 
         /// <summary>
@@ -431,8 +431,8 @@ namespace WebChartLibrary
         /// <param name="pos">滚动条应该的位置</param>
         public void SetScrollPosition(string pos)
         {
-            EvaluateScriptDelegate js1 = EvaluateScriptMethod;
-            Application.Current.Dispatcher.BeginInvoke(js1, string.Format("scrollToPos({0});", pos));
+            EvaluateScriptDelegate evaluateScript = EvaluateScriptMethod;
+            Application.Current.Dispatcher.BeginInvoke(evaluateScript, string.Format("scrollToPos({0});", pos));
         }
         #endregion
 
@@ -459,8 +459,8 @@ namespace WebChartLibrary
         public void ChangeZoom(string zoom)
         {
             string js = "document.body.style.zoom=" + zoom + ";";
-            EvaluateScriptDelegate js1 = EvaluateScriptMethod;
-            Application.Current.Dispatcher.BeginInvoke(js1, js);
+            EvaluateScriptDelegate evaluateScript = EvaluateScriptMethod;
+            Application.Current.Dispatcher.BeginInvoke(evaluateScript, js);
         }
 
         /// <summary>
@@ -477,8 +477,8 @@ namespace WebChartLibrary
                 js += "var height = document.body.clientHeight;";
                 js += "return (pageHeight - top) > (height + 50);";
                 js += "})();";
-                EvaluateScriptWithRetDelegate js1 = EvaluateScriptWithRetMethod;
-                JSValue re = (JSValue)Application.Current.Dispatcher.Invoke(js1, js);
+                EvaluateScriptWithRetDelegate evaluateScriptWithRet = EvaluateScriptWithRetMethod;
+                JSValue re = (JSValue)Application.Current.Dispatcher.Invoke(evaluateScriptWithRet, js);
                 try
                 {
                     if (re.IsBoolean)
@@ -869,8 +869,8 @@ namespace WebChartLibrary
             js += "div.innerHTML=\"" + timeStr + "\";";
             js += "var firseElement = document.body.firstChild;";
             js += "if(firseElement){document.body.insertBefore(div,firseElement);}";
-            EvaluateScriptDelegate js1 = EvaluateScriptMethod;
-            Application.Current.Dispatcher.BeginInvoke(js1, js);
+            EvaluateScriptDelegate evaluateScript = EvaluateScriptMethod;
+            Application.Current.Dispatcher.BeginInvoke(evaluateScript, js);
         }
 
         /// <summary>
