@@ -58,6 +58,14 @@ namespace WebChartLibrary
         }
 
         #region 网页元素操作
+        /// <summary>
+        /// 转义节点内容，使其能放进js的双引号字符串
+        /// </summary>
+        private static string EscapeForScript(string html)
+        {
+            return html.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r\n", "").Replace("\r", "\\r").Replace("\n", "\\n");
+        }
+
         //插入节点
         /// <summary>
         /// 插入节点
@@ -70,7 +78,7 @@ namespace WebChartLibrary
             {
                 return;
             }
-            newElementHtml = newElementHtml.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r\n", "").Replace("\r", "\\r").Replace("\n", "\\n");
+            newElementHtml = EscapeForScript(newElementHtml);
             string elementUUID = "newDiv";
             string js = "";
             js +=
@@ -94,7 +102,7 @@ namespace WebChartLibrary
         //插入节点
         private void InsertElementBefore(string uid, string newElementHtml, DrariBex.Core.Helpers.HrefType hrefType)
         { 
-            newElementHtml = newElementHtml.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r\n", "").Replace("\r", "\\r").Replace("\n", "\\n");
+            newElementHtml = EscapeForScript(newElementHtml);
             string elementUUID = "newDiv";
             string js = "";
             js +=
@@ -124,7 +132,7 @@ namespace WebChartLibrary
         {
             if (newElementHtml != null)
             {
-                newElementHtml = newElementHtml.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r\n", "").Replace("\r", "\\r").Replace("\n", "\\n");
+                newElementHtml = EscapeForScript(newElementHtml);
             }
 
             string elementUUID = "newDiv";
@@ -155,7 +163,7 @@ namespace WebChartLibrary
         {
             if (newElementHtml != null)
             {
-                newElementHtml = newElementHtml.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r\n", "").Replace("\r", "\\r").Replace("\n", "\\n");
+                newElementHtml = EscapeForScript(newElementHtml);
             }
             string elementUUID = "newDiv";
 
@@ -215,7 +223,7 @@ namespace WebChartLibrary
         {
             if (newElementHtml != null)
             {
-                newElementHtml = newElementHtml.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r\n", "").Replace("\r", "\\r").Replace("\n", "\\n");
+                newElementHtml = EscapeForScript(newElementHtml);
             }
             string elementUUID = "editDiv";
             bool isNew = false;
